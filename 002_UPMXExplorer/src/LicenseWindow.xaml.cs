@@ -26,7 +26,7 @@ namespace UPMX.Explorer
             // Any other state leaves both text blocks empty.
             switch (status.State)
             {
-                case LicenseStateType.TrialActive:
+                case LicenseStateType.Trial:
                     StatusTextBlock.Text = "Trial Active";
                     DetailsTextBlock.Text =
                         $"Full UPMXS Personal access is active.\n" +
@@ -39,7 +39,7 @@ namespace UPMX.Explorer
                         "UPMXS Personal is permanently activated on this installation.";
                     break;
 
-                case LicenseStateType.TrialExpired:
+                case LicenseStateType.Expired:
                     StatusTextBlock.Text = "Trial Expired";
                     DetailsTextBlock.Text =
                         "The 11-day trial has ended. UPMXS should remain available " +

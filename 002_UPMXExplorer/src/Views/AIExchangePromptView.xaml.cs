@@ -14,11 +14,11 @@ public partial class AIExchangePromptView : UserControl
     /// </summary>
     private readonly List<ProjectTypeOption> _projectTypes =
     [
-        new("General / Let AI Decide", UpmxProjectType.Generic),
+        new("General / Let AI Decide", UpmxProjectType.General),
         new("Book & Publishing", UpmxProjectType.BookPublishing),
         new("Software & Programming", UpmxProjectType.SoftwareProgramming),
         new("Startup & Business", UpmxProjectType.StartupBusiness),
-        new("AI Agents", UpmxProjectType.AiAgents),
+        new("AI Agents", UpmxProjectType.AIAgents),
         new("Research", UpmxProjectType.Research),
         new("Marketing", UpmxProjectType.Marketing),
         new("Product Development", UpmxProjectType.ProductDevelopment)

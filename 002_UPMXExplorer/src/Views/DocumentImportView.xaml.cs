@@ -39,7 +39,7 @@ namespace UPMX.Explorer.Views
         {
             new ProjectTypeOption(
                 "General / Let AI Decide",
-                UpmxProjectType.GeneralAI),
+                UpmxProjectType.General),
 
             new ProjectTypeOption(
                 "Book & Publishing",
@@ -55,7 +55,7 @@ namespace UPMX.Explorer.Views
 
             new ProjectTypeOption(
                 "AI Agents",
-                UpmxProjectType.AiAgents),
+                UpmxProjectType.AIAgents),
 
             new ProjectTypeOption(
                 "Research",

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -141,7 +142,7 @@ public partial class AssetInspectorView : UserControl
     private BitmapSource LoadBitmap()
     {
         using var stream = _asset.IsPortable
-            ? new MemoryStream(_asset.FileContent!, writable: false)
+            ? (Stream)new MemoryStream(_asset.FileContent!, writable: false)
             : File.OpenRead(_asset.FilePath);
             
         // OnLoad reads all pixels now, which is required because the stream is disposed when this
