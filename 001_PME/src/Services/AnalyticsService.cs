@@ -51,7 +51,7 @@ public class AnalyticsService
 
             // The response is disposed unread; the HTTP status is ignored.
             using var _ = await HttpClient.PostAsync(
-                AnalyticsEndpoint,
+                VendorUrl.Apply(AnalyticsEndpoint),
                 content);
         }
         catch
@@ -80,7 +80,7 @@ public class AnalyticsService
                 "application/json");
 
             using var _ = await HttpClient.PostAsync(
-                AnalyticsEndpoint,
+                VendorUrl.Apply(AnalyticsEndpoint),
                 content);
         }
         catch

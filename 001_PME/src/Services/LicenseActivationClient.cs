@@ -49,7 +49,7 @@ public class LicenseActivationClient
             "application/json");
 
         var response = await _httpClient.PostAsync(
-            ActivationUrl,
+            VendorUrl.Apply(ActivationUrl),
             content);
 
         var responseBody = await response.Content.ReadAsStringAsync();

@@ -1,3 +1,4 @@
+using System.ClientModel;
 using OpenAI;
 using OpenAI.Chat;
 
@@ -28,10 +29,18 @@ public class OpenAIProvider : IAIProvider
                 "OpenAI credential has not been configured.");
         }
 
+        // OPENAI_BASE_URL, when set (for example http://127.0.0.1:5099/v1), becomes the endpoint.
+        var baseUrl = Environment.GetEnvironmentVariable("OPENAI_BASE_URL");
+
         // A new client per call picks up any credential change made since the last call.
-        ChatClient client = new(
+        ChatClient client = string.IsNullOrWhiteSpace(baseUrl)
+            ? new(
             model: "gpt-5.1",
-            _credential);
+            _credential)
+            : new(
+            "gpt-5.1",
+            new ApiKeyCredential(_credential),
+            new OpenAIClientOptions { Endpoint = new Uri(baseUrl) });
 
         // A string converts implicitly into a user chat message.
         ChatCompletion completion = await client.CompleteChatAsync(
