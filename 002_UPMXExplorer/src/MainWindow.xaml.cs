@@ -936,7 +936,15 @@ namespace UPMX.Explorer
             object sender,
             RoutedEventArgs e)
         {
-            MessageBox.Show("Explorer Open");
+            if (ProjectTree.SelectedItem is not TreeViewItem item)
+            {
+                return;
+            }
+
+            _inspectorService.ShowInspector(
+        EditorPanel,
+        _session,
+        item.Tag);
         }
 
         private void ExplorerRenameMenuItem_Click(

@@ -129,8 +129,9 @@ public class UpmxContinuationExporter
     }
 
     /// <summary>
-    /// Relationships are written by name, not Id, so two objects sharing a name become
-    /// indistinguishable in the package.
+    /// Relationships are written by the name the package gives each item (DisplayName, so a page
+    /// with no Name is "Page N"), not Id, so two objects sharing a name become indistinguishable in
+    /// the package.
     /// </summary>
     private static void AddRelationships(UpmxExchangePackage package, UpmxDocument document)
     {
@@ -144,8 +145,8 @@ public class UpmxContinuationExporter
             {
                 package.Relationships.Add(new ExchangeRelationshipItem
                 {
-                    SourceName = source.Name,
-                    TargetName = target.Name,
+                    SourceName = source.DisplayName,
+                    TargetName = target.DisplayName,
                     RelationshipType = relationship.Type.ToString()
                 });
             }

@@ -249,8 +249,13 @@ public class KnowledgeSearchService
             score += 150;
         }
 
-        score += GetImportanceBonus(
-            item.Importance);
+        // The bonus only ranks items that matched something; an item that matched nothing keeps
+        // 0 and is dropped.
+        if (score > 0)
+        {
+            score += GetImportanceBonus(
+                item.Importance);
+        }
 
         return score;
     }

@@ -103,7 +103,7 @@ public class KnowledgeSuggestionService
         UpmxDocument document,
         List<KnowledgeSuggestion> suggestions)
     {
-        // Includes KnowledgeItems, which KnowledgeResolver does not search.
+        // Includes KnowledgeItems.
         var allObjects =
             GetAllKnowledgeObjects(document);
 

@@ -8,8 +8,8 @@ namespace PME.Services.Knowledge;
 public class KnowledgeResolver
 {
     /// <summary>
-    /// Searches the six typed lists in a fixed order and returns the first match, or null.
-    /// KnowledgeItems is not searched, so those ids resolve to null.
+    /// Searches the six typed lists in a fixed order, then KnowledgeItems, and returns the first
+    /// match, or null.
     /// </summary>
     public KnowledgeObject? Resolve(
         UpmxDocument document,
@@ -40,6 +40,6 @@ public class KnowledgeResolver
         if (obj != null)
             return obj;
 
-        return null;
+        return document.KnowledgeItems.FirstOrDefault(k => k.Id == id);
     }
 }
