@@ -35,12 +35,12 @@ public class OpenAIProvider : IAIProvider
         // A new client per call picks up any credential change made since the last call.
         ChatClient client = string.IsNullOrWhiteSpace(baseUrl)
             ? new(
-            model: "gpt-5.1",
-            _credential)
+                model: "gpt-5.1",
+                _credential)
             : new(
-            "gpt-5.1",
-            new ApiKeyCredential(_credential),
-            new OpenAIClientOptions { Endpoint = new Uri(baseUrl) });
+                "gpt-5.1",
+                new ApiKeyCredential(_credential),
+                new OpenAIClientOptions { Endpoint = new Uri(baseUrl) });
 
         // A string converts implicitly into a user chat message.
         ChatCompletion completion = await client.CompleteChatAsync(
