@@ -20,10 +20,12 @@ public class KnowledgeTests
 
         service.Rename(mira, "Mira Vale");
         service.Delete(document, document.Pages[0]);
+        service.Delete(document, document.KnowledgeItems[0]);
 
         Assert.Equal("Mira Vale", mira.Name);
         Assert.True(mira.UpdatedAt >= updatedBefore);
         Assert.Empty(document.Pages);
+        Assert.Empty(document.KnowledgeItems);
         Assert.Single(document.Characters);
     }
 

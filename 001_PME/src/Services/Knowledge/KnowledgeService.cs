@@ -16,8 +16,7 @@ public class KnowledgeService
     }
 
     /// <summary>
-    /// Removes obj from the list matching its runtime type. Any other subtype falls through the
-    /// switch and is left unchanged.
+    /// Removes obj from the list matching its runtime type, generic items included.
     /// </summary>
     public void Delete<T>(
         UpmxDocument document,
@@ -48,6 +47,10 @@ public class KnowledgeService
 
             case Decision decision:
                 document.Decisions.Remove(decision);
+                break;
+
+            case GenericKnowledgeItem item:
+                document.KnowledgeItems.Remove(item);
                 break;
         }
     }
