@@ -10,7 +10,9 @@ using PME.Storage.FileModels;
 namespace UPMX.Explorer.Services
 {
     /// <summary>
-    /// Builds the explorer tree from a document, adding a section only when it has items.
+    /// Builds the explorer tree from a document. The six editable collections always get a heading,
+    /// so an empty one can still open its editor; the other sections are added only when they
+    /// have items.
     /// </summary>
     public class ProjectExplorerService
     {
@@ -59,32 +61,23 @@ namespace UPMX.Explorer.Services
                 }
             }
 
-            if (document.Characters.Count > 0)
-            {
-                AddCollection(
-                    rootNode,
-                    "Characters",
-                    "Characters",
-                    document.Characters);
-            }
+            AddCollection(
+                rootNode,
+                "Characters",
+                "Characters",
+                document.Characters);
 
-            if (document.Stories.Count > 0)
-            {
-                AddCollection(
-                    rootNode,
-                    "Stories",
-                    "Stories",
-                    document.Stories);
-            }
+            AddCollection(
+                rootNode,
+                "Stories",
+                "Stories",
+                document.Stories);
 
-            if (document.Pages.Count > 0)
-            {
-                AddCollection(
-                    rootNode,
-                    "Pages",
-                    "Pages",
-                    document.Pages);
-            }
+            AddCollection(
+                rootNode,
+                "Pages",
+                "Pages",
+                document.Pages);
 
             // Image assets are split out here so each asset appears under either Assets or Images,
             // never both.
@@ -92,14 +85,11 @@ namespace UPMX.Explorer.Services
                 .Where(asset => !asset.IsImage)
                 .ToList();
 
-            if (nonImageAssets.Count > 0)
-            {
-                AddCollection(
-                    rootNode,
-                    "Assets",
-                    "Assets",
-                    nonImageAssets);
-            }
+            AddCollection(
+                rootNode,
+                "Assets",
+                "Assets",
+                nonImageAssets);
 
             var imageAssets = document.Assets
                 .Where(asset => asset.IsImage)
@@ -130,23 +120,17 @@ namespace UPMX.Explorer.Services
                 rootNode.Items.Add(imagesNode);
             }
 
-            if (document.Tasks.Count > 0)
-            {
-                AddCollection(
-                    rootNode,
-                    "Tasks",
-                    "Tasks",
-                    document.Tasks);
-            }
+            AddCollection(
+                rootNode,
+                "Tasks",
+                "Tasks",
+                document.Tasks);
 
-            if (document.Decisions.Count > 0)
-            {
-                AddCollection(
-                    rootNode,
-                    "Decisions",
-                    "Decisions",
-                    document.Decisions);
-            }
+            AddCollection(
+                rootNode,
+                "Decisions",
+                "Decisions",
+                document.Decisions);
 
             if (document.LinkedDocuments.Count > 0)
             {
