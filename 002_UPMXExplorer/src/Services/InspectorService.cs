@@ -94,7 +94,13 @@ namespace UPMX.Explorer.Services
 
             if (selectedObject is Models.Asset asset)
             {
-                editorPanel.Children.Add(new AssetInspectorView(session, asset));
+                AssetInspectorView view = new(session, asset);
+
+                view.OpenRelatedRequested += relatedObject => {
+                    ShowInspector(editorPanel, session, relatedObject);
+                };
+
+                editorPanel.Children.Add(view);
                 return;
             }
 

@@ -7,6 +7,7 @@ using System.Windows.Media.Imaging;
 using UPMX.Explorer.Services;
 using PME.Images;
 using PME.Models;
+using PME.Services.Knowledge;
 
 namespace UPMX.Explorer.Views.Inspectors;
 
@@ -16,6 +17,11 @@ public partial class AssetInspectorView : UserControl
     private readonly Asset _asset;
     private readonly ImageAssetService _imageAssetService = new();
 
+    /// <summary>
+    /// Raised with the double-clicked related object; the host decides how to open it.
+    /// </summary>
+    public event Action<object>? OpenRelatedRequested;
+
     public AssetInspectorView(ProjectSession session, Asset asset)
     {
         InitializeComponent();
@@ -24,6 +30,31 @@ public partial class AssetInspectorView : UserControl
         _asset = asset;
 
         Refresh();
+
+        // Images hide the relationship section, so only other assets fill it, once, as the other
+        // inspectors do.
+        if (!_asset.IsImage)
+        {
+            var lens = new KnowledgeLensService().BuildLens(session.CurrentDocument!, asset);
+
+            foreach (var related in lens.RelatedObjects)
+            {
+                RelationshipList.Items.Add(related);
+            }
+
+            RelationshipList.MouseDoubleClick += RelationshipList_MouseDoubleClick;
+        }
+    }
+
+    private void RelationshipList_MouseDoubleClick(
+        object sender,
+        MouseButtonEventArgs e)
+    {
+        // A double-click on empty space leaves no selection, so nothing is raised.
+        if (RelationshipList.SelectedItem == null)
+            return;
+
+        OpenRelatedRequested?.Invoke(RelationshipList.SelectedItem);
     }
 
     /// <summary>
