@@ -1002,7 +1002,7 @@ namespace UPMX.Explorer
             if (knowledge == null) return;
 
             var result = MessageBox.Show(
-        $"Delete '{knowledge.Name}'?",
+        $"Delete '{knowledge.DisplayName}'?",
         "Delete",
         MessageBoxButton.YesNo,
         MessageBoxImage.Warning);

@@ -95,6 +95,7 @@ public class AssistanceTests
         var tower = new Story { Name = "Tower", Description = "Tall." };
         document.Tasks.AddRange([lamp, new ProjectTask { Name = "Ann" }]);
         document.Stories.Add(tower);
+        document.Pages.Add(new StoryPage { PageNumber = 2 });
         document.Characters.Add(new Character
         {
             Name = "Zed", Description = "Keeper.", Importance = KnowledgeImportance.Critical
@@ -114,8 +115,10 @@ public class AssistanceTests
                 ("Review relationships for 'Zed'", KnowledgeSuggestionPriority.High),
                 ("Describe Current State", KnowledgeSuggestionPriority.Medium),
                 ("Review relationships for 'Ann'", KnowledgeSuggestionPriority.Medium),
+                ("Review relationships for 'Page 2'", KnowledgeSuggestionPriority.Medium),
                 ("Add source for 'Ref'", KnowledgeSuggestionPriority.Low),
-                ("Describe 'Ann'", KnowledgeSuggestionPriority.Low)
+                ("Describe 'Ann'", KnowledgeSuggestionPriority.Low),
+                ("Describe 'Page 2'", KnowledgeSuggestionPriority.Low)
             ],
             suggestions.Select(suggestion => (suggestion.Title, suggestion.Priority)));
     }

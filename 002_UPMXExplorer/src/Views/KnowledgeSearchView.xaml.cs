@@ -52,7 +52,7 @@ public partial class KnowledgeSearchView : UserControl
             .Select(result => new KnowledgeSearchDisplayItem
             {
                 Target = result.KnowledgeObject,
-                Name = result.KnowledgeObject.Name,
+                Name = result.KnowledgeObject.DisplayName,
                 Type = result.KnowledgeObject.KnowledgeType,
                 Description = result.KnowledgeObject.Description,
                 ScoreText = $"Relevance: {result.Score}"

@@ -133,7 +133,7 @@ public class KnowledgeSuggestionService
                     suggestions.Add(new KnowledgeSuggestion
                     {
                         Title =
-                            $"Review relationships for '{item.Name}'",
+                            $"Review relationships for '{item.DisplayName}'",
                         Description =
                             "This important knowledge item has no recorded relationship to other project knowledge.",
                         Category =
@@ -168,7 +168,7 @@ public class KnowledgeSuggestionService
                 suggestions.Add(new KnowledgeSuggestion
                 {
                     Title =
-                        $"Describe '{item.Name}'",
+                        $"Describe '{item.DisplayName}'",
                     Description =
                         "This knowledge item does not currently have a description.",
                     Category =
@@ -200,7 +200,7 @@ public class KnowledgeSuggestionService
                 suggestions.Add(new KnowledgeSuggestion
                 {
                     Title =
-                        $"Add source for '{item.Name}'",
+                        $"Add source for '{item.DisplayName}'",
                     Description =
                         "This imported knowledge item has an ExchangeId but no recorded source.",
                     Category =

@@ -44,7 +44,7 @@ public class RelevantContextBuilder
 
                 Type = item.KnowledgeType,
 
-                Name = item.Name,
+                Name = item.DisplayName,
 
                 Description = item.Description,
 
