@@ -29,18 +29,21 @@ public class OpenAIProvider : IAIProvider
                 "OpenAI credential has not been configured.");
         }
 
-        // OPENAI_BASE_URL, when set (for example http://127.0.0.1:5099/v1), becomes the endpoint.
+        // OPENAI_BASE_URL, when set (for example http://127.0.0.1:5099/v1), becomes the endpoint;
+        // unset, the client keeps OpenAI's own.
         var baseUrl = Environment.GetEnvironmentVariable("OPENAI_BASE_URL");
+        var options = new OpenAIClientOptions();
+
+        if (!string.IsNullOrWhiteSpace(baseUrl))
+        {
+            options.Endpoint = new Uri(baseUrl);
+        }
 
         // A new client per call picks up any credential change made since the last call.
-        ChatClient client = string.IsNullOrWhiteSpace(baseUrl)
-            ? new(
-                model: "gpt-5.1",
-                _credential)
-            : new(
-                "gpt-5.1",
-                new ApiKeyCredential(_credential),
-                new OpenAIClientOptions { Endpoint = new Uri(baseUrl) });
+        ChatClient client = new(
+            model: "gpt-5.1",
+            new ApiKeyCredential(_credential),
+            options);
 
         // A string converts implicitly into a user chat message.
         ChatCompletion completion = await client.CompleteChatAsync(
