@@ -1,5 +1,4 @@
 using System.Text.Json;
-using System.Text.RegularExpressions;
 using PME.Services.Projects;
 using PME.Storage;
 
@@ -22,8 +21,7 @@ public class ProjectFileTests
         _projects.SaveProject(document, path);
         var loaded = _projects.LoadProject(path);
 
-        // CreatedAt and UpdatedAt have private setters that the serializer does not set on load.
-        Assert.Equal(WithoutTimes(document), WithoutTimes(loaded));
+        Assert.Equal(JsonSerializer.Serialize(document), JsonSerializer.Serialize(loaded));
         Assert.Equal("Ana", loaded.Project.Author);
         Assert.Equal("Page 3", loaded.Pages[0].DisplayName);
         Assert.Equal("Drafting", loaded.ProjectProgress.Stages[1].Name);
@@ -101,9 +99,6 @@ public class ProjectFileTests
 
         Assert.False(UpmxFormatInfo.IsOlderCompatibleVersion("1.0"));
     }
-
-    private static string WithoutTimes(Storage.FileModels.UpmxDocument document) =>
-        Regex.Replace(JsonSerializer.Serialize(document), "\"(CreatedAt|UpdatedAt)\":\"[^\"]*\"", "");
 
     /// <summary>
     /// The sample project as a saved file, changed first by the given action.

@@ -17,8 +17,10 @@ namespace PME.Core.Base
 
         public EntityState State { get; set; } = EntityState.Draft;
 
+        [JsonInclude]
         public DateTime CreatedAt { get; private set; }
 
+        [JsonInclude]
         public DateTime UpdatedAt { get; private set; }
 
         public string Name { get; set; } = string.Empty;
