@@ -34,7 +34,7 @@ public class DocumentAndImageTests : IDisposable
     }
 
     [Fact]
-    public void Importers_report_a_missing_file_and_a_wrong_extension()
+    public void Importers_report_a_missing_file_a_wrong_extension_and_a_pdf_without_text()
     {
         var missing = _folder.File("missing.txt");
         var wrong = _folder.File("notes.rtf", "x");
@@ -52,6 +52,10 @@ public class DocumentAndImageTests : IDisposable
         Assert.Equal("This importer only supports .txt and .md files.", text.Import(wrong).ErrorMessage);
         Assert.Equal("This importer only supports .docx files.", docx.Import(wrong).ErrorMessage);
         Assert.Equal("This importer only supports .pdf files.", pdf.Import(wrong).ErrorMessage);
+
+        var scanned = pdf.Import(Pdf(""));
+        Assert.False(scanned.Success);
+        Assert.Equal("No readable text could be extracted from this PDF.", scanned.ErrorMessage);
     }
 
     [Fact]

@@ -37,6 +37,7 @@ namespace PME.Documents
                 }
 
                 var builder = new StringBuilder();
+                var hasText = false;
 
                 // Disposed before the text is checked so the file is released on every path.
                 using (var document =
@@ -49,6 +50,7 @@ namespace PME.Documents
                             $"--- Page {page.Number} ---");
 
                         builder.AppendLine(page.Text);
+                        hasText |= !string.IsNullOrWhiteSpace(page.Text);
 
                         builder.AppendLine();
                     }
@@ -57,9 +59,9 @@ namespace PME.Documents
                 // Trim drops the trailing blank line left by the last page.
                 result.ExtractedText = builder.ToString().Trim();
 
-                // Checked after the trim, so a PDF with pages but no text fails instead of
-                // succeeding with headers only.
-                if (string.IsNullOrWhiteSpace(result.ExtractedText))
+                // The page text is checked, not the headers, so a PDF with pages but no text fails
+                // instead of succeeding with headers only.
+                if (!hasText)
                 {
                     result.Success = false;
 
