@@ -24,7 +24,7 @@ public class LibraryCallTests
     }
 
     [Fact]
-    public void CharacterService_adds_the_character_with_its_description_in_Notes()
+    public void CharacterService_adds_the_character_with_its_description()
     {
         var document = Sample.Document();
 
@@ -32,8 +32,7 @@ public class LibraryCallTests
 
         Assert.Same(character, document.Characters[^1]);
         Assert.Equal("Cat", character.Species);
-        Assert.Equal("The lighthouse cat.", character.Notes);
-        Assert.Empty(character.Description);
+        Assert.Equal("The lighthouse cat.", character.Description);
     }
 
     [Fact]

@@ -19,9 +19,6 @@ public class Character
     public string Personality { get; set; } =
         string.Empty;
 
-    /// <summary>
-    /// CharacterService stores the creation description here.
-    /// </summary>
     public string Notes { get; set; } =
         string.Empty;
 }

@@ -40,6 +40,12 @@ namespace UPMX.Explorer.Views
             object sender,
             RoutedEventArgs e)
         {
+            if (_session.CurrentDocument == null)
+            {
+                MessageBox.Show("No project is open.");
+                return;
+            }
+
             var window = new Dialogs.CharacterWindow();
             window.Owner = Window.GetWindow(this);
 
@@ -52,7 +58,7 @@ namespace UPMX.Explorer.Views
             {
                 Name = window.CharacterName,
                 Species = window.Species,
-                Notes = window.Description
+                Description = window.Description
             };
 
             // Add the character to the document before notifying, so listeners see the new

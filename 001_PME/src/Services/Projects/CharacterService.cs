@@ -5,10 +5,6 @@ namespace PME.Services.Projects;
 
 public class CharacterService
 {
-    /// <summary>
-    /// The description goes into Notes, not Description, so it is not searched and the item may be
-    /// flagged as undescribed.
-    /// </summary>
     public Character CreateCharacter(
         UpmxDocument document,
         string name,
@@ -19,7 +15,7 @@ public class CharacterService
         {
             Name = name,
             Species = species,
-            Notes = description
+            Description = description
         };
 
         document.Characters.Add(

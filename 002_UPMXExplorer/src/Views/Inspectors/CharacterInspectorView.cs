@@ -21,7 +21,7 @@ public partial class CharacterInspectorView : UserControl
 
         NameText.Text = character.Name;
         SpeciesText.Text = character.Species;
-        DescriptionText.Text = character.Notes;
+        DescriptionText.Text = character.Description;
 
         // The relationship list is built once here and does not refresh if the document changes
         // later.
