@@ -9,6 +9,8 @@ namespace UPMX.Explorer.Views
 {
     public partial class AIContinuationExportView : UserControl
     {
+        private const string NoProjectMessage = "No project is currently open.";
+
         private readonly Services.ProjectSession _session;
 
         public AIContinuationExportView(Services.ProjectSession session)
@@ -31,7 +33,7 @@ namespace UPMX.Explorer.Views
         {
             if (_session.CurrentDocument == null)
             {
-                PreviewTextBox.Text = "No project is currently open.";
+                PreviewTextBox.Text = NoProjectMessage;
                 return;
             }
 
@@ -50,6 +52,18 @@ namespace UPMX.Explorer.Views
         /// </summary>
         private void CopyPrompt_Click(object sender, RoutedEventArgs e)
         {
+            if (_session.CurrentDocument == null)
+            {
+                MessageBox.Show("No project is currently open.");
+                return;
+            }
+
+            // A preview built before the project was opened holds only the placeholder.
+            if (PreviewTextBox.Text == NoProjectMessage)
+            {
+                RefreshPrompt();
+            }
+
             if (string.IsNullOrWhiteSpace(PreviewTextBox.Text))
             {
                 MessageBox.Show(
@@ -84,6 +98,12 @@ namespace UPMX.Explorer.Views
             {
                 MessageBox.Show("No project is currently open.");
                 return;
+            }
+
+            // A preview built before the project was opened holds only the placeholder.
+            if (PreviewTextBox.Text == NoProjectMessage)
+            {
+                RefreshPrompt();
             }
 
             // The saved text is the current preview, not a freshly built prompt.

@@ -46,6 +46,12 @@ public partial class AssetEditorView : UserControl
 
     private void AddAssetButton_Click(object sender, RoutedEventArgs e)
     {
+        if (_session.CurrentDocument == null)
+        {
+            MessageBox.Show("No project is open.");
+            return;
+        }
+
         var dialog = new AssetWindow
         {
             Owner = Window.GetWindow(this)

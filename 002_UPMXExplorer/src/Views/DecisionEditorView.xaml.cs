@@ -46,6 +46,12 @@ public partial class DecisionEditorView : UserControl
 
     private void AddDecisionButton_Click(object sender, RoutedEventArgs e)
     {
+        if (_session.CurrentDocument == null)
+        {
+            MessageBox.Show("No project is open.");
+            return;
+        }
+
         var dialog = new DecisionWindow
         {
             Owner = Window.GetWindow(this)

@@ -39,6 +39,12 @@ public partial class PageEditorView : UserControl
 
     private void AddPageButton_Click(object sender, RoutedEventArgs e)
     {
+        if (_session.CurrentDocument == null)
+        {
+            MessageBox.Show("No project is open.");
+            return;
+        }
+
         var dialog = new StoryPageWindow
         {
             Owner = Window.GetWindow(this)

@@ -35,6 +35,12 @@ namespace UPMX.Explorer.Views
             object sender,
             RoutedEventArgs e)
         {
+            if (_session.CurrentDocument == null)
+            {
+                MessageBox.Show("No project is open.");
+                return;
+            }
+
             Dialogs.StoryWindow window = new Dialogs.StoryWindow();
             window.Owner = Window.GetWindow(this);
 
@@ -59,6 +65,12 @@ namespace UPMX.Explorer.Views
 
         private void AddPageButton_Click(object sender, RoutedEventArgs e)
         {
+            if (_session.CurrentDocument == null)
+            {
+                MessageBox.Show("No project is open.");
+                return;
+            }
+
             var window = new Dialogs.StoryPageWindow
             {
                 Owner = Window.GetWindow(this)
@@ -77,8 +89,6 @@ namespace UPMX.Explorer.Views
                 Notes = window.Notes
             };
 
-            // Requires an open document. The null-forgiving operator does not guard, and a missing
-            // document throws here.
             _session.CurrentDocument!.Pages.Add(page);
             _session.NotifyProjectChanged();
 

@@ -51,6 +51,11 @@ public partial class ProjectTaskEditorView : UserControl
         object sender,
         RoutedEventArgs e)
     {
+        if (_session.CurrentDocument == null)
+        {
+            MessageBox.Show("No project is open.");
+            return;
+        }
 
         var dialog =
             new ProjectTaskWindow
