@@ -7,18 +7,18 @@ using PME.Models;
 namespace PME.Storage.FileModels
 {
     /// <summary>
-    /// Root of a project file. The header defaults repeat the constants in UpmxFormatInfo, and
+    /// Root of a project file. The version defaults are the constants in UpmxFormatInfo, and
     /// JsonProjectRepository.Save overwrites them on every save.
     /// </summary>
     public class UpmxDocument
     {
         public string FileType { get; set; } = "UPMX";
 
-        public string FormatVersion { get; set; } = "1.0";
+        public string FormatVersion { get; set; } = UpmxFormatInfo.CurrentFormatVersion;
 
         public string CreatedBy { get; set; } = "PME";
 
-        public string EngineVersion { get; set; } = "0.1.0";
+        public string EngineVersion { get; set; } = UpmxFormatInfo.CurrentEngineVersion;
 
         /// <summary>
         /// Set at construction, so a document missing this field takes the load time rather than
