@@ -11,8 +11,8 @@ public partial class AssetEditorView : UserControl
     private readonly ProjectSession _session;
 
     /// <summary>
-    /// With no open document this returns a new empty list each time, so additions to it are lost
-    /// rather than stored.
+    /// With no open document this returns a new empty list each time; Add refuses before it would
+    /// add to it.
     /// </summary>
     private List<Asset> Assets
     {

@@ -8,8 +8,8 @@ namespace UPMX.Explorer.Views
     {
         private readonly Services.ProjectSession _session;
         /// <summary>
-        /// With no open document this returns a new throwaway list. Anything added to it is lost
-        /// and the list shows empty.
+        /// With no open document this returns a new empty list, so the list shows empty; Add
+        /// refuses before it would add to it.
         /// </summary>
         private List<Character> Characters => 
             _session.CurrentDocument?.Characters ?? 

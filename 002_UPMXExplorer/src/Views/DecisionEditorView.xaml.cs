@@ -11,8 +11,8 @@ public partial class DecisionEditorView : UserControl
     private readonly ProjectSession _session;
 
     /// <summary>
-    /// With no open document this returns a new empty list each time, so added decisions are not
-    /// kept.
+    /// With no open document this returns a new empty list each time; Add refuses before it would
+    /// add to it.
     /// </summary>
     private List<Decision> Decisions
     {

@@ -12,7 +12,7 @@ public partial class PageEditorView : UserControl
     private readonly ProjectSession _session;
 
     /// <summary>
-    /// With no open document this yields a fresh empty list, so additions to it would not be kept.
+    /// With no open document this yields a fresh empty list; Add refuses before it would add to it.
     /// </summary>
     private List<StoryPage> Pages => _session.CurrentDocument?.Pages ?? new List<StoryPage>();
 

@@ -12,8 +12,8 @@ public partial class ProjectTaskEditorView : UserControl
     private readonly ProjectSession _session;
 
     /// <summary>
-    /// With no document loaded this returns a new empty list each time, so tasks added then are
-    /// discarded.
+    /// With no document loaded this returns a new empty list each time; Add refuses before it
+    /// would add to it.
     /// </summary>
     private List<ProjectTask> Tasks
     {

@@ -8,7 +8,8 @@ namespace UPMX.Explorer.Views
     {
         private readonly Services.ProjectSession _session;
         /// <summary>
-        /// With no open document this returns a new throwaway list. Stories added to it are lost.
+        /// With no open document this returns a new empty list; Add Story refuses before it would
+        /// add to it.
         /// </summary>
         private List<Story> Stories => 
             _session.CurrentDocument?.Stories ?? new List<Story>();
